@@ -598,7 +598,7 @@ namespace Solredex.CC.ChatWindow
                         RestoreDirectory = true,
                         Multiselect = false
                     };
-                if (open.ShowDialog() == DialogResult.OK)
+                if (open.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     var img = new Image();
                     var bitmap = new BitmapImage();
@@ -651,7 +651,7 @@ namespace Solredex.CC.ChatWindow
                     Multiselect = true
                 })
                 {
-                    if (open.ShowDialog() == DialogResult.OK)
+                    if (open.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         ShowFileTransmissionControl(open.FileNames.ToList());
                     }
@@ -741,7 +741,7 @@ namespace Solredex.CC.ChatWindow
                                 FileName = find.FileName
                             })
                     {
-                        if (save.ShowDialog() == DialogResult.OK)
+                        if (save.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
                             con.Visibility = Visibility.Collapsed;
                             var filestream = new FileStream(save.FileName, FileMode.OpenOrCreate, FileAccess.Write);
@@ -1260,7 +1260,7 @@ namespace Solredex.CC.ChatWindow
                                 }
                                 FileTransfer.LileTransferList.Remove(find);
                                 //从线程中移出任务
-                                FileTransfer.m_TransferInfoList.RemoveAll(m => m.Transfer.Id == ID);
+                                FileTransfer.m_TransferInfoList.RemoveAll(m => m.Transfer.ID == ID);
                                 //从控件列表移除
                                 spanel_filelist.Children.Remove(item);
                                 //添加消息
