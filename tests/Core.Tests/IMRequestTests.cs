@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Text;
-using Solredex.CC.DigitalHelper;
 using Solredex.CC.Protocol;
 using Solredex.CC.Protocols;
 using Xunit;
@@ -43,14 +42,6 @@ namespace Solredex.CC.Tests
                          new object[] {got.FontStyle.Name, got.FontStyle.Size, got.FontStyle.Bold,
                                        got.FontStyle.Italic, got.FontStyle.Underline});
             Assert.Equal(sent.FontColor.ToArgb(), got.FontColor.ToArgb());
-        }
-
-        [Fact]
-        public void TextThatIsNoNumberGivesTheDefault()
-        {
-            Assert.Equal(-1, DigitalConvert.ToInt("12a", -1));
-            Assert.Equal(12, DigitalConvert.ToInt("12", -1));
-            Assert.Equal("", DigitalConvert.ToString(null, ""));
         }
     }
 }

@@ -48,7 +48,6 @@ namespace Solredex.CC.Tests
             SendTransfer.SendiMRequestInfo(0x38, friend, "我给您发送了抖动窗口");
 
             Assert.True(arrived.Wait(5000));
-            AppStaticData.NetWorkServer.Close();
             Assert.Equal(new object[] {(byte) 0x38, "me", "me"},
                          new object[] {got.Command, got.SendUserIdentity, got.ReceiveUserIdentity});
             Assert.Equal("我给您发送了抖动窗口", got.Encode.GetString(got.Message));
@@ -101,7 +100,6 @@ namespace Solredex.CC.Tests
             FileTransfer.Start();
 
             Assert.True(done.Wait(10000));
-            AppStaticData.NetWorkServer.Close();
             FileTransfer.FileFileStream.Single().Value.Close();
             Assert.Equal(bytes, File.ReadAllBytes(target));
             Assert.True(answers > 1);

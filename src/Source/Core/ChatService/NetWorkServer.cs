@@ -58,14 +58,6 @@ namespace Solredex.CC.ChatService
         }
 
         /// <summary>
-        ///     关闭套接字，接收线程随之结束
-        /// </summary>
-        public void Close()
-        {
-            m_UdpClient.Close();
-        }
-
-        /// <summary>
         ///     接收循环
         /// </summary>
         private void ReceiveLoop()
@@ -81,10 +73,6 @@ namespace Solredex.CC.ChatService
                     {
                         received(data, remotePoint);
                     }
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
                 }
                 catch (Exception)
                 {
