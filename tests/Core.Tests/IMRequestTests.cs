@@ -43,5 +43,17 @@ namespace Solredex.CC.Tests
                                        got.FontStyle.Italic, got.FontStyle.Underline});
             Assert.Equal(sent.FontColor.ToArgb(), got.FontColor.ToArgb());
         }
+
+        [Fact]
+        public void MessageLongerThanTheDatagramIsRefused()
+        {
+            var sent = new IMRequest(ProtocolVersion.Version_0001, 1, 0xAA) {Message = new byte[] {1, 2, 3}};
+            using (var ms = new MemoryStream())
+            {
+                sent.Serialize(ms, 0);
+                ms.SetLength(ms.Length - 1);
+                Assert.Throws<InvalidDataException>(() => ((BasicFamily) new IMRequest(0, 0, 0)).Deserialize(ms, 0));
+            }
+        }
     }
 }

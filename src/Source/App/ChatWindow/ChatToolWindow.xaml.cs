@@ -48,7 +48,7 @@ namespace Solredex.CC.ChatWindow
     {
         #region Variable member
 
-        private static ChatExpression m_chatExpression;
+        private ChatExpression m_chatExpression;
 
         /// <summary>
         ///     窗口句柄
@@ -744,7 +744,7 @@ namespace Solredex.CC.ChatWindow
                         if (save.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
                             con.Visibility = Visibility.Collapsed;
-                            var filestream = new FileStream(save.FileName, FileMode.OpenOrCreate, FileAccess.Write);
+                            var filestream = new FileStream(save.FileName, FileMode.Create, FileAccess.Write);
                             FileTransfer.FileFileStream.Add(new KeyValuePair<string, FileStream>(find.ID, filestream));
                             //发送同意的请求
                             SendTransfer.SendiMRequestInfo(0x41, m_FriedCarte, find);
@@ -1021,7 +1021,7 @@ namespace Solredex.CC.ChatWindow
                 if (isSure ?? false)
                 {
                     //取消 发送和接收 该文件
-                    foreach (FrameworkElement item in spanel_filelist.Children)
+                    foreach (FrameworkElement item in spanel_filelist.Children.Cast<FrameworkElement>().ToList())
                     {
                         if (item is FileInfoControl)
                         {
@@ -1035,9 +1035,12 @@ namespace Solredex.CC.ChatWindow
                                 SendTransfer.SendiMRequestInfo(0x40, m_FriedCarte, find);
                                 //移出
                                 FileTransfer.LileTransferList.Remove(find);
+                                //关闭接收的流，从线程中移出任务
+                                FileTransfer.FileFileStream.FindAll(m => m.Key == find.ID).ForEach(m => m.Value.Close());
+                                FileTransfer.FileFileStream.RemoveAll(m => m.Key == find.ID);
+                                FileTransfer.m_TransferInfoList.RemoveAll(m => m.Transfer.ID == find.ID);
                                 //从控件列表移除
                                 spanel_filelist.Children.Remove(item);
-                                break;
                             }
                         }
                     }

@@ -104,7 +104,12 @@ namespace Solredex.CC.Protocol
                                        (System.Drawing.FontStyle) reader.ReadInt32())
                             : null;
             FontColor = Color.FromArgb(reader.ReadInt32());
-            Message = reader.ReadBytes(reader.ReadInt32());
+            int length = reader.ReadInt32();
+            if (length < 0 || length > reader.BaseStream.Length - reader.BaseStream.Position)
+            {
+                throw new InvalidDataException("消息长度超出数据报");
+            }
+            Message = reader.ReadBytes(length);
         }
 
         #endregion
