@@ -37,7 +37,6 @@ using GraphicsUnit = System.Drawing.GraphicsUnit;
 using Screen = System.Windows.Forms.Screen;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
-using DialogResult = System.Windows.Forms.DialogResult;
 
 namespace Solredex.CC.ChatWindow
 {
@@ -256,10 +255,8 @@ namespace Solredex.CC.ChatWindow
             {
                 //发送者到服务器上的内容
                 var range = new TextRange(rtf_EditText.Document.ContentStart, rtf_EditText.Document.ContentEnd);
-                //序列号
-                uint sequence = AppStaticData.Sequence;
                 //创建聊天协议对象
-                var ireq = new IMRequest(ProtocolVersion.Version_0001, sequence, 0xAA)
+                var ireq = new IMRequest(ProtocolVersion.Version_0001, AppStaticData.Sequence, 0xAA)
                 {
                     //发送人身份标识
                     SendUserIdentity = AppStaticData.CurrentUserInfo.USER_IDENTITY,
@@ -282,8 +279,7 @@ namespace Solredex.CC.ChatWindow
                 {
                     fs = fs | System.Drawing.FontStyle.Italic;
                 }
-                bool? check = bnt_Underscore.IsChecked;
-                if (check ?? false)
+                if (bnt_Underscore.IsChecked ?? false)
                 {
                     fs = fs | System.Drawing.FontStyle.Underline;
                 }
@@ -297,8 +293,7 @@ namespace Solredex.CC.ChatWindow
                                    ((SolidColorBrush) rtf_EditText.Foreground).Color.G,
                                    ((SolidColorBrush) rtf_EditText.Foreground).Color.B);
                 //消息字节数据
-                var msg = ireq.Encode.GetBytes(range.Text);
-                ireq.Message = msg;
+                ireq.Message = ireq.Encode.GetBytes(range.Text);
 
                 //显示是自己发送到聊天窗口
                 using (var msgs = new MemoryStream())
@@ -327,7 +322,7 @@ namespace Solredex.CC.ChatWindow
                 //发送到服务器
                 using (var ms = new MemoryStream())
                 {
-                    ((BasicFamily) ireq).Serialize(ms, 0);
+                    ireq.Serialize(ms, 0);
 
                     //本地聊天信息保存到SQLite数据库
                     var cm = new ChatMessageModel
@@ -405,8 +400,7 @@ namespace Solredex.CC.ChatWindow
         /// <param name="e"></param>
         private void bnt_Bold_Click(object sender, RoutedEventArgs e)
         {
-            bool? check = bnt_Bold.IsChecked;
-            if (check ?? false)
+            if (bnt_Bold.IsChecked ?? false)
             {
                 rtf_EditText.FontWeight = FontWeight.FromOpenTypeWeight(700);
             }
@@ -423,8 +417,7 @@ namespace Solredex.CC.ChatWindow
         /// <param name="e"></param>
         private void bnt_Tilt_Click(object sender, RoutedEventArgs e)
         {
-            bool? check = bnt_Tilt.IsChecked;
-            if (check ?? false)
+            if (bnt_Tilt.IsChecked ?? false)
             {
                 rtf_EditText.FontStyle = FontStyles.Italic;
             }
@@ -441,8 +434,7 @@ namespace Solredex.CC.ChatWindow
         /// <param name="e"></param>
         private void bnt_Underscore_Click(object sender, RoutedEventArgs e)
         {
-            bool? check = bnt_Underscore.IsChecked;
-            if (check ?? false)
+            if (bnt_Underscore.IsChecked ?? false)
             {
                 rtf_EditText.SelectAll();
                 rtf_EditText.Selection.ApplyPropertyValue(Inline.TextDecorationsProperty, TextDecorations.Underline);
@@ -891,7 +883,7 @@ namespace Solredex.CC.ChatWindow
                     using (var mss = new MemoryStream(item.Message))
                     {
                         var imRequest = new IMRequest(0, 0, 0);
-                        ((BasicFamily) imRequest).Deserialize(mss, 0);
+                        imRequest.Deserialize(mss, 0);
                         string name = AppStaticData.CurrentUserInfo.USER_IDENTITY == imRequest.SendUserIdentity
                                           ? AppStaticData.CurrentUserInfo.REAL_NAME
                                           : m_FriedCarte.RealName;
@@ -1106,7 +1098,7 @@ namespace Solredex.CC.ChatWindow
         /// <param name="e"></param>
         private void bnt_Minimize_Click(object sender, RoutedEventArgs e)
         {
-            this.WindowState = WindowState.Minimized;
+            WindowState = WindowState.Minimized;
         }
 
         #endregion
