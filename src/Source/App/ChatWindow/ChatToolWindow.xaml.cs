@@ -402,11 +402,11 @@ namespace Solredex.CC.ChatWindow
         {
             if (bnt_Bold.IsChecked ?? false)
             {
-                rtf_EditText.FontWeight = FontWeight.FromOpenTypeWeight(700);
+                rtf_EditText.FontWeight = FontWeights.Bold;
             }
             else
             {
-                rtf_EditText.FontWeight = FontWeight.FromOpenTypeWeight(400);
+                rtf_EditText.FontWeight = FontWeights.Normal;
             }
         }
 
