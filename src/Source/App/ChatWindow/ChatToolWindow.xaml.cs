@@ -655,7 +655,7 @@ namespace Solredex.CC.ChatWindow
             }
         }
 
-        private void Window_DragOver(object sender, DragEventArgs e)
+        private void Window_PreviewDrop(object sender, DragEventArgs e)
         {
             try
             {
