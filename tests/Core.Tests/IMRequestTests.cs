@@ -30,7 +30,7 @@ namespace Solredex.CC.Tests
             {
                 ms.WriteByte(7);
                 sent.Serialize(ms, 1);
-                ((BasicFamily) got).Deserialize(ms, 1);
+                got.Deserialize(ms, 1);
             }
 
             Assert.Equal(new object[] {ProtocolVersion.Version_0001, 42u, (byte) 0xAA, "me", "you", (byte) 0xBB},
@@ -52,7 +52,7 @@ namespace Solredex.CC.Tests
             {
                 sent.Serialize(ms, 0);
                 ms.SetLength(ms.Length - 1);
-                Assert.Throws<InvalidDataException>(() => ((BasicFamily) new IMRequest(0, 0, 0)).Deserialize(ms, 0));
+                Assert.Throws<InvalidDataException>(() => new IMRequest(0, 0, 0).Deserialize(ms, 0));
             }
         }
     }
